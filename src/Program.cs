@@ -29,7 +29,7 @@ namespace DocumentGeneratorTest
 
 			// Both documents go to the user's Personal folder and overwrite any earlier file of
 			// the same name.
-			fileName += @"\Text.odt";
+			fileName = Path.Combine(fileName, "Text.odt");
 
 			TextDocument doc = CreateNewDocument(fileName);
 
@@ -49,7 +49,7 @@ namespace DocumentGeneratorTest
 		{
 			string fileName = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
 
-			fileName += @"\Text.docx";
+			fileName = Path.Combine(fileName, "Text.docx");
 
 			TextDocument doc = CreateNewDocument(fileName);
 
@@ -110,7 +110,7 @@ namespace DocumentGeneratorTest
 			// Image files are resolved against the executable's folder, not the working directory,
 			// so a Resources folder must be deployed beside the built program; Image.FromFile
 			// throws if the file is missing.
-			String picPath = Path.Combine(Application.StartupPath, @"Resources\Green Sea Turtle.jpg");
+			String picPath = Path.Combine(Application.StartupPath, "Resources", "Green Sea Turtle.jpg");
 			Image turtleImage = Image.FromFile(picPath );
 
 			// Add a picture
@@ -118,7 +118,7 @@ namespace DocumentGeneratorTest
 			Picture imgTurtle = doc.AddPicture(turtleImage, "The turtle");
 			// This picture is added by path rather than as a loaded Image, so both AddPicture
 			// overloads are exercised.
-			picPath = Path.Combine(Application.StartupPath, @"Resources\Humpback Whale.jpg");
+			picPath = Path.Combine(Application.StartupPath, "Resources", "Humpback Whale.jpg");
 			Picture imgWhale = doc.AddPicture(
 					picPath,
 					"The whale"
