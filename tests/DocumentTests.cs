@@ -7,8 +7,8 @@ using Xunit;
 public class DocumentTests
 {
 	[Theory]
-	[InlineData(DocumentType.OpenXML, "\"1\"/></w:pPr><w:r><w:rPr><w:b/>")]
-	[InlineData(DocumentType.ODF, "(?s)^.{30}mimetypeapplication/vnd.oasis.opendocument.text.*\"2\"><text:span text:style-name=\"b\">")]
+	[InlineData(DocumentType.OpenXML, "\"1\"/></w:pPr><w:r><w:rPr><w:b/>(?s).*:2px;height:1px")]
+	[InlineData(DocumentType.ODF, "(?s)^.{30}mimetypeapplication/vnd.oasis.opendocument.text.*\"2\"><text:span text:style-name=\"b\">.*\"2px\" svg:height=\"1px")]
 	public void Saves(DocumentType type, string markup)
 	{
 		string path = Path.GetTempFileName();
